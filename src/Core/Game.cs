@@ -92,8 +92,8 @@ public sealed class Game : IDisposable
         _particles = new ParticleSystem(WindowWidth, WindowHeight);
 
         _mainMenuScreen = new MainMenuScreen(
-            onPlayMarathon: () => StartGame(GameMode.Marathon),
-            onPlayModes: () => _state = GameState.ModeSelect,
+            onPlay: () => StartGame(GameMode.Marathon),
+            onModes: () => _state = GameState.ModeSelect,
             onHowToPlay: () => _state = GameState.HowToPlay,
             onHighScores: () => _state = GameState.HighScores,
             onSettings: () => _state = GameState.Settings,
@@ -121,8 +121,8 @@ public sealed class Game : IDisposable
             onMainMenu: () => _state = GameState.MainMenu);
 
         _gameOverOverlay = new GameOverOverlay(
-            onPlayAgain: () => StartGame(_mode),
-            onModeSelect: () => _state = GameState.ModeSelect,
+            onRetry: () => StartGame(_mode),
+            onModes: () => _state = GameState.ModeSelect,
             onMainMenu: () => _state = GameState.MainMenu);
 
         // Rectangles are in window pixels. These buttons are updated only in UpdatePlaying.
@@ -145,12 +145,14 @@ public sealed class Game : IDisposable
         Raylib.SetConfigFlags(ConfigFlags.VSyncHint | ConfigFlags.Msaa4xHint);
         // Textures are loaded after InitWindow because raylib needs an open window to create them.
         Raylib.InitWindow(WindowWidth, WindowHeight, WindowTitle);
+        // Esc pauses and resumes, so it must not be raylib's exit key.
+        Raylib.SetExitKey(KeyboardKey.Null);
         Raylib.SetTargetFPS(60);
 
         _textures.LoadTextures();
 
-        // The loop ends on a window-close request or on Quit from the main menu. Close runs once
-        // the loop exits.
+        // The loop ends on a window-close request or on Quit from the main menu. Dispose then runs
+        // Close once.
         while (!Raylib.WindowShouldClose() && !_shouldQuit)
         {
             float deltaTime = Raylib.GetFrameTime();
@@ -162,8 +164,6 @@ public sealed class Game : IDisposable
             Update(deltaTime);
             Draw();
         }
-
-        Close();
     }
 
     /// <summary>
@@ -597,7 +597,10 @@ public sealed class Game : IDisposable
             // FEEL: Check for Level Up milestone celebrations & fireworks
             if (_score.Level > oldLevel)
             {
-                _particles.SpawnCelebration(WindowWidth, WindowHeight);
+                if (_settings.ParticlesEnabled)
+                {
+                    _particles.SpawnCelebration(WindowWidth, WindowHeight);
+                }
                 _floatingText.Add(
                     $"LEVEL {_score.Level}!",
                     new Vector2(WindowWidth / 2f, WindowHeight / 2f - 120f),
