@@ -33,7 +33,9 @@ class Program
         }
         catch (Exception ex)
         {
-            // Errors are only reported here; Main then returns normally.
+            // The error is reported here and the exit code is 1, so a crashed run does not report
+            // success.
+            Environment.ExitCode = 1;
             Console.ForegroundColor = ConsoleColor.Red;
             Console.WriteLine($"\n[ERROR] Fatal exception in game execution: {ex.Message}");
             Console.WriteLine(ex.StackTrace);

@@ -143,6 +143,7 @@ public static class SoundGenerator
         float durationSec = 0.14f;
         int samples = (int)(SampleRate * durationSec);
         short[] pcm = new short[samples];
+        double phase = 0;
 
         for (int i = 0; i < samples; i++)
         {
@@ -153,8 +154,9 @@ public static class SoundGenerator
             double freq = 150.0 * (1.0 - progress * 0.75);
             double envelope = Math.Pow(1.0 - progress, 2.0);
 
-            // Sine wave with soft clipping
-            double val = Math.Sin(2.0 * Math.PI * freq * time);
+            // Sine wave with soft clipping. The phase is accumulated, so the pitch follows freq.
+            phase += 2.0 * Math.PI * freq / SampleRate;
+            double val = Math.Sin(phase);
             // tanh(1.8) ≈ 0.95, so peaks reach about 0.95 × 24000 ≈ 22700.
             val = Math.Tanh(val * 1.8);
 

@@ -37,6 +37,11 @@ public sealed class Game : IDisposable
     // Game State
     private GameState _state;
     private GameMode _mode;
+    /// <summary>
+    /// Where SAVE & BACK returns, so Settings opened from the pause card goes back to the paused
+    /// run.
+    /// </summary>
+    private GameState _settingsReturnState = GameState.MainMenu;
 
     // Active Tetromino gameplay state
     private Tetromino? _activePiece;
@@ -96,7 +101,7 @@ public sealed class Game : IDisposable
             onModes: () => _state = GameState.ModeSelect,
             onHowToPlay: () => _state = GameState.HowToPlay,
             onHighScores: () => _state = GameState.HighScores,
-            onSettings: () => _state = GameState.Settings,
+            onSettings: () => { _settingsReturnState = GameState.MainMenu; _state = GameState.Settings; },
             onQuit: () => _shouldQuit = true);
 
         _modeSelectScreen = new ModeSelectScreen(
@@ -112,12 +117,12 @@ public sealed class Game : IDisposable
         _settingsScreen = new SettingsScreen(
             _settings,
             _audio,
-            onBack: () => _state = GameState.MainMenu);
+            onBack: () => _state = _settingsReturnState);
 
         _pauseOverlay = new PauseOverlay(
             onResume: () => _state = GameState.Playing,
             onRestart: () => StartGame(_mode),
-            onSettings: () => _state = GameState.Settings,
+            onSettings: () => { _settingsReturnState = GameState.Paused; _state = GameState.Settings; },
             onMainMenu: () => _state = GameState.MainMenu);
 
         _gameOverOverlay = new GameOverOverlay(
@@ -334,7 +339,15 @@ public sealed class Game : IDisposable
             {
                 TetrominoType held = _holdPiece;
                 _holdPiece = current;
-                _activePiece = new Tetromino(held);
+                var heldPiece = new Tetromino(held);
+                // Same top-out rule as SpawnNextPiece: a held piece that cannot be placed ends the
+                // run.
+                if (!_board.CanPlace(heldPiece))
+                {
+                    TriggerGameOver(success: false);
+                    return;
+                }
+                _activePiece = heldPiece;
             }
 
             _audio.PlaySound(SoundEffectType.Hold);

@@ -69,6 +69,7 @@ public sealed class HighScoreManager
     public bool UpdateMarathon(long score, int lines, int level)
     {
         bool isNewScore = false;
+        bool isImproved = false;
         if (score > MarathonHighScore)
         {
             MarathonHighScore = score;
@@ -77,13 +78,15 @@ public sealed class HighScoreManager
         if (lines > MarathonBestLines)
         {
             MarathonBestLines = lines;
+            isImproved = true;
         }
         if (level > MarathonBestLevel)
         {
             MarathonBestLevel = level;
+            isImproved = true;
         }
 
-        if (isNewScore)
+        if (isNewScore || isImproved)
         {
             Save();
         }

@@ -83,6 +83,7 @@ public sealed class ScoreManager
         }
 
         // Back-to-Back bonus = previous difficult clear did spin or Tetris, current clear is also difficult
+        bool wasBackToBack = BackToBack;
         if (isDifficultClear)
         {
             if (BackToBack)
@@ -128,9 +129,8 @@ public sealed class ScoreManager
                 case 1: pcBonus = 800 * Level; break;
                 case 2: pcBonus = 1200 * Level; break;
                 case 3: pcBonus = 1800 * Level; break;
-                // BackToBack is set above for every difficult clear, and four plain lines are
-                // always difficult, so this case yields 3200 × Level.
-                case 4: pcBonus = BackToBack && isDifficultClear ? 3200 * Level : 2000 * Level; break;
+                // A back-to-back Tetris yields 3200 × Level and a first Tetris 2000 × Level.
+                case 4: pcBonus = wasBackToBack && isDifficultClear ? 3200 * Level : 2000 * Level; break;
                 default: pcBonus = 1000 * Level; break;
             }
             basePoints += pcBonus;
