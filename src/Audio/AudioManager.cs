@@ -116,20 +116,20 @@ public sealed class AudioManager : IDisposable
     {
         if (!_isAudioAvailable) return;
 
-        float sfxMath = _settings.IsMuted ? 0f : _settings.MasterVolume * _settings.SfxVolume;
-        float musicMath = _settings.IsMuted ? 0f : _settings.MasterVolume * _settings.MusicVolume;
+        float sfxVolume = _settings.IsMuted ? 0f : _settings.MasterVolume * _settings.SfxVolume;
+        float musicVolume = _settings.IsMuted ? 0f : _settings.MasterVolume * _settings.MusicVolume;
 
         foreach (Sound sound in _sounds.Values)
         {
-            Raylib.SetSoundVolume(sound, sfxMath);
+            Raylib.SetSoundVolume(sound, sfxVolume);
         }
 
         if (_bgMusic.HasValue)
         {
-            Raylib.SetSoundVolume(_bgMusic.Value, musicMath);
+            Raylib.SetSoundVolume(_bgMusic.Value, musicVolume);
             // Music stops once its effective volume is near zero; Update restarts it only when
             // unmuted and MusicVolume exceeds 0.01.
-            if (musicMath <= 0.01f && Raylib.IsSoundPlaying(_bgMusic.Value))
+            if (musicVolume <= 0.01f && Raylib.IsSoundPlaying(_bgMusic.Value))
             {
                 Raylib.StopSound(_bgMusic.Value);
             }

@@ -147,7 +147,6 @@ public static class SoundGenerator
 
         for (int i = 0; i < samples; i++)
         {
-            double time = i / (double)SampleRate;
             double progress = i / (double)samples;
 
             // Drop frequency slides from 150Hz down to 38Hz
@@ -177,15 +176,15 @@ public static class SoundGenerator
         {
             float freq = freqs[n];
             int offset = (int)(n * noteDur * SampleRate);
-            int measureSamples = (int)(noteDur * SampleRate);
+            int noteSamples = (int)(noteDur * SampleRate);
 
-            for (int s = 0; s < measureSamples; s++)
+            for (int s = 0; s < noteSamples; s++)
             {
                 int absIdx = offset + s;
                 if (absIdx >= totalSamples) break;
 
                 double time = s / (double)SampleRate;
-                double progress = s / (double)measureSamples;
+                double progress = s / (double)noteSamples;
                 // Each note fades linearly from full level to 40%.
                 double amp = 1.0 - (progress * 0.6);
 
@@ -211,15 +210,15 @@ public static class SoundGenerator
         {
             float freq = freqs[n];
             int offset = (int)(n * noteDur * SampleRate);
-            int measureSamples = (int)(noteDur * SampleRate);
+            int noteSamples = (int)(noteDur * SampleRate);
 
-            for (int s = 0; s < measureSamples; s++)
+            for (int s = 0; s < noteSamples; s++)
             {
                 int absIdx = offset + s;
                 if (absIdx >= totalSamples) break;
 
                 double time = s / (double)SampleRate;
-                double envelope = 1.0 - ((double)s / measureSamples) * 0.5;
+                double envelope = 1.0 - ((double)s / noteSamples) * 0.5;
 
                 // Triangle wave that fades to half level over each note.
                 double val = (Math.Abs(((time * freq) % 1.0) * 4.0 - 2.0) - 1.0) * envelope;
@@ -241,15 +240,15 @@ public static class SoundGenerator
         {
             float freq = freqs[n];
             int offset = (int)(n * noteDur * SampleRate);
-            int measureSamples = (int)(noteDur * SampleRate);
+            int noteSamples = (int)(noteDur * SampleRate);
 
-            for (int s = 0; s < measureSamples; s++)
+            for (int s = 0; s < noteSamples; s++)
             {
                 int absIdx = offset + s;
                 if (absIdx >= totalSamples) break;
 
                 double time = s / (double)SampleRate;
-                double progress = s / (double)measureSamples;
+                double progress = s / (double)noteSamples;
                 // (1 - progress)^1.5 fades each note to silence.
                 double envelope = Math.Pow(1.0 - progress, 1.5);
 
@@ -272,16 +271,16 @@ public static class SoundGenerator
         {
             float freq = freqs[n];
             int offset = (int)(n * noteDur * SampleRate);
-            int measureSamples = (int)(noteDur * SampleRate);
+            int noteSamples = (int)(noteDur * SampleRate);
 
-            for (int s = 0; s < measureSamples; s++)
+            for (int s = 0; s < noteSamples; s++)
             {
                 int absIdx = offset + s;
                 if (absIdx >= totalSamples) break;
 
                 double time = s / (double)SampleRate;
                 // Each note fades linearly to 60% of full level.
-                double envelope = 1.0 - ((double)s / measureSamples) * 0.4;
+                double envelope = 1.0 - ((double)s / noteSamples) * 0.4;
                 double val = Math.Sin(2.0 * Math.PI * freq * time) * envelope;
 
                 pcm[absIdx] = (short)(val * 20000);

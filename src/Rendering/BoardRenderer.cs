@@ -232,8 +232,8 @@ public sealed class BoardRenderer
         int boxStartY = y + 50;
         // At most four previews, 72 px apart, so slot centres are y + 82, 154, 226 and 298. A
         // shorter or empty queue draws fewer or none.
-        int onCount = Math.Min(4, nextQueue.Count);
-        for (int i = 0; i < onCount; i++)
+        int previewCount = Math.Min(4, nextQueue.Count);
+        for (int i = 0; i < previewCount; i++)
         {
             TetrominoType type = nextQueue[i];
             int preY = boxStartY + i * 72;

@@ -24,20 +24,18 @@ public sealed class SettingsScreen
         _settings = settings;
         _audio = audio;
 
-        // The local names don't match their use: cardW (340) is the card's left X, w (600) its
-        // width, h (140) the button width. Button X is 340 + 600 - 170 = 770, leaving 30 px to the
-        // card's right edge at 940. The first row starts at y 170, next to Draw's first label at
-        // 176.
-        int cardW = 340;
-        int cardX = 120;
-        int w = 600;
-        int h = 140;
-        int height = 38;
-        int startY = cardX + 50;
+        // Button X is 340 + 600 - 170 = 770, leaving 30 px to the card's right edge at 940. The
+        // first row starts at y 170, next to Draw's first label at 176.
+        int cardX = 340;
+        int topY = 120;
+        int cardW = 600;
+        int buttonWidth = 140;
+        int buttonHeight = 38;
+        int startY = topY + 50;
         int spacing = 50;
 
         // Every volume click applies the new level to audio and saves at once.
-        _buttons.Add(new Button(new Rectangle(cardW + w - 170, startY, h, height), GetVolumeText(_settings.MasterVolume), () =>
+        _buttons.Add(new Button(new Rectangle(cardX + cardW - 170, startY, buttonWidth, buttonHeight), GetVolumeText(_settings.MasterVolume), () =>
         {
             _settings.MasterVolume = CycleVolume(_settings.MasterVolume);
             _audio.ApplyVolumes();
@@ -45,7 +43,7 @@ public sealed class SettingsScreen
         }, 16));
         startY += spacing;
 
-        _buttons.Add(new Button(new Rectangle(cardW + w - 170, startY, h, height), GetVolumeText(_settings.MusicVolume), () =>
+        _buttons.Add(new Button(new Rectangle(cardX + cardW - 170, startY, buttonWidth, buttonHeight), GetVolumeText(_settings.MusicVolume), () =>
         {
             _settings.MusicVolume = CycleVolume(_settings.MusicVolume);
             _audio.ApplyVolumes();
@@ -53,7 +51,7 @@ public sealed class SettingsScreen
         }, 16));
         startY += spacing;
 
-        _buttons.Add(new Button(new Rectangle(cardW + w - 170, startY, h, height), GetVolumeText(_settings.SfxVolume), () =>
+        _buttons.Add(new Button(new Rectangle(cardX + cardW - 170, startY, buttonWidth, buttonHeight), GetVolumeText(_settings.SfxVolume), () =>
         {
             _settings.SfxVolume = CycleVolume(_settings.SfxVolume);
             _audio.ApplyVolumes();
@@ -61,7 +59,7 @@ public sealed class SettingsScreen
         }, 16));
         startY += spacing;
 
-        _buttons.Add(new Button(new Rectangle(cardW + w - 170, startY, h, height), _settings.IsMuted ? "MUTED" : "UNMUTED", () =>
+        _buttons.Add(new Button(new Rectangle(cardX + cardW - 170, startY, buttonWidth, buttonHeight), _settings.IsMuted ? "MUTED" : "UNMUTED", () =>
         {
             // Only the audio manager is called here; the label is re-read from settings.IsMuted
             // each Update.
@@ -69,21 +67,21 @@ public sealed class SettingsScreen
         }, 16));
         startY += spacing;
 
-        _buttons.Add(new Button(new Rectangle(cardW + w - 170, startY, h, height), _settings.GhostPieceEnabled ? "ENABLED" : "DISABLED", () =>
+        _buttons.Add(new Button(new Rectangle(cardX + cardW - 170, startY, buttonWidth, buttonHeight), _settings.GhostPieceEnabled ? "ENABLED" : "DISABLED", () =>
         {
             _settings.GhostPieceEnabled = !_settings.GhostPieceEnabled;
             _settings.Save();
         }, 16));
         startY += spacing;
 
-        _buttons.Add(new Button(new Rectangle(cardW + w - 170, startY, h, height), _settings.ScreenShakeEnabled ? "ENABLED" : "DISABLED", () =>
+        _buttons.Add(new Button(new Rectangle(cardX + cardW - 170, startY, buttonWidth, buttonHeight), _settings.ScreenShakeEnabled ? "ENABLED" : "DISABLED", () =>
         {
             _settings.ScreenShakeEnabled = !_settings.ScreenShakeEnabled;
             _settings.Save();
         }, 16));
         startY += spacing;
 
-        _buttons.Add(new Button(new Rectangle(cardW + w - 170, startY, h, height), _settings.ParticlesEnabled ? "ENABLED" : "DISABLED", () =>
+        _buttons.Add(new Button(new Rectangle(cardX + cardW - 170, startY, buttonWidth, buttonHeight), _settings.ParticlesEnabled ? "ENABLED" : "DISABLED", () =>
         {
             _settings.ParticlesEnabled = !_settings.ParticlesEnabled;
             _settings.Save();
