@@ -36,7 +36,6 @@ public sealed class InputManager
         bool downDown = Raylib.IsKeyDown(KeyboardKey.Down) || Raylib.IsKeyDown(KeyboardKey.S);
 
         float dasSeconds = _settings.DasMs / 1000f;
-        float arrSeconds = _settings.ArrMs / 1000f;
 
         if (leftDown)
         {

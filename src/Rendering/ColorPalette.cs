@@ -64,6 +64,6 @@ public static class ColorPalette
     public static Color GetGhostColor(TetrominoType type)
     {
         Color baseColor = GetColor(type);
-        return new Color(baseColor.R, baseColor.G, baseColor.B, (byte)GhostAlpha);
+        return new Color(baseColor.R, baseColor.G, baseColor.B, GhostAlpha);
     }
 }

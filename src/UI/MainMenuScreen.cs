@@ -233,8 +233,8 @@ namespace Tetris.UI
 
                     // Fill uses 45% of the outline alpha, so Alpha 0.3 gives outline 76 and fill
                     // 34.
-                    Color fillCol = new((int)baseCol.R, (int)baseCol.G, (int)baseCol.B, (int)(255 * piece.Alpha * 0.45f));
-                    Color borderCol = new((int)baseCol.R, (int)baseCol.G, (int)baseCol.B, (int)(255 * piece.Alpha));
+                    Color fillCol = new(baseCol.R, baseCol.G, baseCol.B, (int)(255 * piece.Alpha * 0.45f));
+                    Color borderCol = new(baseCol.R, baseCol.G, baseCol.B, (int)(255 * piece.Alpha));
 
                     // Minus one leaves a 1px gap between neighbouring blocks.
                     DrawRectangle(drawX, drawY, blockSize - 1, blockSize - 1, fillCol);
