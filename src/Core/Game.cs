@@ -521,19 +521,19 @@ public sealed class Game : IDisposable
         }
         if (_settings.ParticlesEnabled)
         {
-            var relBlocks = _activePiece.GetCurrentBlockPositions();
-            int maxR = relBlocks.Max(b => b.Row);
-            int minC = relBlocks.Min(b => b.Col);
-            int maxC = relBlocks.Max(b => b.Col);
+            var blocks = _activePiece.GetCurrentBlockPositions();
+            int maxR = blocks.Max(b => b.Row);
+            int minC = blocks.Min(b => b.Col);
+            int maxC = blocks.Max(b => b.Col);
 
             // Board cells map to pixels as 30-px cells, with the board's left edge at x=490 and
-            // row 2 at y=60. For columns 3..5 and bottom row 21: cx=580, cz=670 (the right edge),
-            // cy=660 (the bottom of the lowest block).
-            float cx = 490 + (minC * 30f);
-            float cz = 490 + ((maxC + 1) * 30f);
-            float cy = 60 + ((maxR - 2 + 1) * 30f);
+            // row 2 at y=60. For columns 3..5 and bottom row 21: leftX=580, rightX=670,
+            // bottomY=660 (the bottom of the lowest block).
+            float leftX = BoardRenderer.BoardLeftX + (minC * BoardRenderer.CellSize);
+            float rightX = BoardRenderer.BoardLeftX + ((maxC + 1) * BoardRenderer.CellSize);
+            float bottomY = BoardRenderer.BoardTopY + ((maxR - Board.BufferRows + 1) * BoardRenderer.CellSize);
 
-            _particles.SpawnHardDropSparks(cx, cz, cy, ColorPalette.GetColor(_activePiece.Type));
+            _particles.SpawnHardDropSparks(leftX, rightX, bottomY, ColorPalette.GetColor(_activePiece.Type));
         }
         _audio.PlaySound(SoundEffectType.HardDrop);
         LockActivePiece();
@@ -562,7 +562,7 @@ public sealed class Game : IDisposable
             _clearingLines = linesToClear;
             _lineClearTimer = LineClearDuration;
 
-            // FEEL: Trigger screen shake and particle explosions for line clears
+            // Trigger screen shake and particle explosions for line clears
             if (_settings.ScreenShakeEnabled)
             {
                 // For example, four lines give 0.25 + 0.6 = 0.85, and a T-spin adds 0.2.
@@ -576,12 +576,12 @@ public sealed class Game : IDisposable
                 {
                     // Vertical centre of the row. Row 2 gives 60 + 15 = 75. The width of 300
                     // equals ten 30-px columns starting at x=490.
-                    float ly = 60f + ((clearedRow - 2 + 0.5f) * 30f);
-                    _particles.SpawnLineClearExplosion(490f, ly, 300f, ColorPalette.GetColor(_activePiece.Type));
+                    float ly = BoardRenderer.BoardTopY + ((clearedRow - Board.BufferRows + 0.5f) * BoardRenderer.CellSize);
+                    _particles.SpawnLineClearExplosion(BoardRenderer.BoardLeftX, ly, BoardRenderer.BoardWidth, ColorPalette.GetColor(_activePiece.Type));
                 }
             }
 
-            // FEEL: Show dynamic floating clear score phrase near board center
+            // Show dynamic floating clear score phrase near board center
             if (!string.IsNullOrEmpty(_score.LastActionText))
             {
                 Color txtCol = clearedCount == 4 ? ColorPalette.TextGold : ColorPalette.TextAccent;
@@ -607,7 +607,7 @@ public sealed class Game : IDisposable
                 _audio.PlaySound(soundType);
             }
 
-            // FEEL: Check for Level Up milestone celebrations & fireworks
+            // Check for Level Up milestone celebrations & fireworks
             if (_score.Level > oldLevel)
             {
                 if (_settings.ParticlesEnabled)
