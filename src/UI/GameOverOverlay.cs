@@ -25,8 +25,8 @@ namespace Tetris.UI
         {
             int panelW = 420;
             int panelH = 480;
-            int px = (1280 - panelW) / 2;
-            int py = (720 - panelH) / 2;
+            int px = (Game.WindowWidth - panelW) / 2;
+            int py = (Game.WindowHeight - panelH) / 2;
 
             int btnW = 320;
             int btnH = 44;
@@ -53,12 +53,12 @@ namespace Tetris.UI
         public void Draw(ScoreManager score, GameMode mode, float gameTime, bool isNewRecord, bool completedSuccessfully)
         {
             // Darken background
-            DrawRectangle(0, 0, 1280, 720, new Color(10, 14, 25, 215));
+            DrawRectangle(0, 0, Game.WindowWidth, Game.WindowHeight, new Color(10, 14, 25, 215));
 
             int panelW = 420;
             int panelH = 480;
-            int px = (1280 - panelW) / 2;
-            int py = (720 - panelH) / 2;
+            int px = (Game.WindowWidth - panelW) / 2;
+            int py = (Game.WindowHeight - panelH) / 2;
 
             DrawRectangle(px, py, panelW, panelH, ColorPalette.CardBackground);
 

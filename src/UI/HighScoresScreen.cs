@@ -31,14 +31,14 @@ namespace Tetris.UI
         {
             // The background goes first, then a translucent dark layer so the text stays readable
             // over it.
-            TextureManager.DrawBackground(textures.MainMenuBackground, 1280, 720, Color.White);
-            DrawRectangle(0, 0, 1280, 720, new Color(12, 16, 28, 170));
+            TextureManager.DrawBackground(textures.MainMenuBackground, Game.WindowWidth, Game.WindowHeight, Color.White);
+            DrawRectangle(0, 0, Game.WindowWidth, Game.WindowHeight, new Color(12, 16, 28, 170));
 
             // Title Header
             string title = "HALL OF FAME & RECORDS";
             int titleSize = 34;
             int titleWidth = MeasureText(title, titleSize);
-            DrawText(title, (1280 - titleWidth) / 2, 60, titleSize, ColorPalette.TextPrimary);
+            DrawText(title, (Game.WindowWidth - titleWidth) / 2, 60, titleSize, ColorPalette.TextPrimary);
 
             // Cards layout
             int cardW = 320;
@@ -47,7 +47,7 @@ namespace Tetris.UI
             int gap = 30;
             int totalW = cardW * 3 + gap * 2;
             // 3 × 320 + 2 × 30 = 1020 wide, so startX = 130.
-            int startX = (1280 - totalW) / 2;
+            int startX = (Game.WindowWidth - totalW) / 2;
 
             // Marathon Card
             DrawRecordCard(startX, cardY, cardW, cardH, "MARATHON", ColorPalette.ColorI,

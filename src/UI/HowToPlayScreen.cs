@@ -2,6 +2,7 @@ using System;
 using System.Numerics;
 using Raylib_cs;
 using static Raylib_cs.Raylib;
+using Tetris.Core;
 using Tetris.Rendering;
 using Tetris.Audio;
 
@@ -29,14 +30,14 @@ namespace Tetris.UI
         {
             // The background is tinted bluish, then the nearly opaque overlay (alpha 215) keeps
             // the text readable.
-            TextureManager.DrawBackground(textures.HowToPlayBackground, 1280, 720, new Color(200, 215, 255, 255));
-            DrawRectangle(0, 0, 1280, 720, new Color(12, 16, 28, 215));
+            TextureManager.DrawBackground(textures.HowToPlayBackground, Game.WindowWidth, Game.WindowHeight, new Color(200, 215, 255, 255));
+            DrawRectangle(0, 0, Game.WindowWidth, Game.WindowHeight, new Color(12, 16, 28, 215));
 
             // Title Header
             string title = "HOW TO PLAY";
             int titleSize = 34;
             int titleWidth = MeasureText(title, titleSize);
-            DrawText(title, (1280 - titleWidth) / 2, 40, titleSize, ColorPalette.TextPrimary);
+            DrawText(title, (Game.WindowWidth - titleWidth) / 2, 40, titleSize, ColorPalette.TextPrimary);
 
             // Main Panel Frame
             int panelX = 140;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Numerics;
 using Raylib_cs;
 using static Raylib_cs.Raylib;
+using Tetris.Core;
 using Tetris.Models;
 using Tetris.Rendering;
 using Tetris.Audio;
@@ -80,7 +81,7 @@ namespace Tetris.UI
             {
                 _floatingPieces.Add(new FloatingPiece
                 {
-                    Position = new Vector2(_random.Next(1280), _random.Next(720)),
+                    Position = new Vector2(_random.Next(Game.WindowWidth), _random.Next(Game.WindowHeight)),
                     Velocity = new Vector2((float)(_random.NextDouble() * 30 - 15), (float)(15.0 + _random.NextDouble() * 35)),
                     RotationAngle = (float)(_random.NextDouble() * Math.PI * 2),
                     AngularVelocity = (float)(_random.NextDouble() * 0.8 - 0.4),
@@ -108,7 +109,7 @@ namespace Tetris.UI
                     // Pieces only fall, so only the bottom edge respawns them: past 750 they
                     // reappear at -50, off-screen on both sides, at a fresh random X.
                     piece.Position.Y = -50;
-                    piece.Position.X = _random.Next(1280);
+                    piece.Position.X = _random.Next(Game.WindowWidth);
                 }
                 // Each wrap target sits inside the opposite trigger. Leaving below -60 reappears
                 // at 1320 (under 1340), and leaving past 1340 reappears at -40 (above -60), so a
@@ -127,21 +128,21 @@ namespace Tetris.UI
 
         public void Draw(TextureManager textures)
         {
-            TextureManager.DrawBackground(textures.MainMenuBackground, 1280, 720, Color.White);
+            TextureManager.DrawBackground(textures.MainMenuBackground, Game.WindowWidth, Game.WindowHeight, Color.White);
             DrawCyberGrid();
             // Grid and pieces come before the gradient, so it tints them but not the title or
             // card.
             DrawFloatingPieces();
 
             // Slight gradient tinting under panels
-            DrawRectangleGradientV(0, 0, 1280, 720, new Color(10, 14, 26, 90), new Color(15, 12, 35, 170));
+            DrawRectangleGradientV(0, 0, Game.WindowWidth, Game.WindowHeight, new Color(10, 14, 26, 90), new Color(15, 12, 35, 170));
 
             // Main Title
             float pulse = MathF.Sin(_glowTimer * 2.5f) * 0.15f + 0.85f;
             string title = "TETRIS  NEO";
             int titleSize = 64;
             int titleWidth = MeasureText(title, titleSize);
-            int titleX = (1280 - titleWidth) / 2;
+            int titleX = (Game.WindowWidth - titleWidth) / 2;
             int titleY = 65;
 
             // Drop shadow / neon glow
@@ -156,7 +157,7 @@ namespace Tetris.UI
             string tagline = "THE MODERN HIGH-PERFORMANCE ARCADE EDITION";
             int tagSize = 15;
             int tagWidth = MeasureText(tagline, tagSize);
-            DrawText(tagline, (1280 - tagWidth) / 2, titleY + 70, tagSize, ColorPalette.TextAccent);
+            DrawText(tagline, (Game.WindowWidth - tagWidth) / 2, titleY + 70, tagSize, ColorPalette.TextAccent);
 
             // Central card glow / container background
             DrawRectangle(CardX, CardY, CardWidth, CardHeight, ColorPalette.CardBackground);
@@ -172,14 +173,14 @@ namespace Tetris.UI
             string buildStr = "blockworks-studio  |  Raylib-cs  |  v1.0.0";
             int buildSize = 14;
             int buildW = MeasureText(buildStr, buildSize);
-            DrawText(buildStr, (1280 - buildW) / 2, 690, buildSize, ColorPalette.TextSecondary);
+            DrawText(buildStr, (Game.WindowWidth - buildW) / 2, 690, buildSize, ColorPalette.TextSecondary);
         }
 
         private void DrawCyberGrid()
         {
             int horizon = 520;
-            int width = 1280;
-            int height = 720;
+            int width = Game.WindowWidth;
+            int height = Game.WindowHeight;
 
             // Horizontal cyber lines with vertical perspective
             int lineY = horizon;

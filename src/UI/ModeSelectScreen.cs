@@ -34,7 +34,7 @@ namespace Tetris.UI
             int totalW = cardW * 3 + cardGap * 2;
             // 3 × 300 + 2 × 30 = 960, so startX = 160. Draw repeats this layout, and it must match
             // for the buttons to sit on their cards.
-            int startX = (1280 - totalW) / 2;
+            int startX = (Game.WindowWidth - totalW) / 2;
             // The buttons below sit 20px inside each card edge (width 260). The back button is
             // centred at 540 + 200 / 2 = 640, under the cards.
             int startY = 190;
@@ -58,26 +58,26 @@ namespace Tetris.UI
 
         public void Draw(TextureManager textures)
         {
-            TextureManager.DrawBackground(textures.MainMenuBackground, 1280, 720, Color.White);
-            DrawRectangle(0, 0, 1280, 720, new Color(12, 16, 28, 160));
+            TextureManager.DrawBackground(textures.MainMenuBackground, Game.WindowWidth, Game.WindowHeight, Color.White);
+            DrawRectangle(0, 0, Game.WindowWidth, Game.WindowHeight, new Color(12, 16, 28, 160));
 
             // Title Header
             string title = "SELECT GAME MODE";
             int titleSize = 36;
             int titleWidth = MeasureText(title, titleSize);
-            DrawText(title, (1280 - titleWidth) / 2, 70, titleSize, ColorPalette.TextPrimary);
+            DrawText(title, (Game.WindowWidth - titleWidth) / 2, 70, titleSize, ColorPalette.TextPrimary);
 
             string sub = "CHOOSE YOUR CHALLENGE";
             int subSize = 16;
             int subW = MeasureText(sub, subSize);
-            DrawText(sub, (1280 - subW) / 2, 120, subSize, ColorPalette.TextAccent);
+            DrawText(sub, (Game.WindowWidth - subW) / 2, 120, subSize, ColorPalette.TextAccent);
 
             // Mode cards layout
             int cardW = 300;
             int cardH = 340;
             int cardGap = 30;
             int totalW = cardW * 3 + cardGap * 2;
-            int startX = (1280 - totalW) / 2;
+            int startX = (Game.WindowWidth - totalW) / 2;
             int startY = 190;
 
             // Card 1: Marathon

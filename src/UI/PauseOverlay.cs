@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Numerics;
 using Raylib_cs;
 using Tetris.Audio;
+using Tetris.Core;
 using Tetris.Rendering;
 
 namespace Tetris.UI;
@@ -26,8 +27,8 @@ public sealed class PauseOverlay
         // change both together.
         int cardWidth = 380;
         int cardHeight = 400;
-        int cardX = (1280 - cardWidth) / 2;
-        int cardY = (720 - cardHeight) / 2;
+        int cardX = (Game.WindowWidth - cardWidth) / 2;
+        int cardY = (Game.WindowHeight - cardHeight) / 2;
 
         int btnWidth = 280;
         int btnHeight = 46;
@@ -71,12 +72,12 @@ public sealed class PauseOverlay
     public void Draw()
     {
         // Translucent full-screen dim, so the frozen game stays visible behind the card.
-        Raylib.DrawRectangle(0, 0, 1280, 720, new Color(10, 14, 25, 215));
+        Raylib.DrawRectangle(0, 0, Game.WindowWidth, Game.WindowHeight, new Color(10, 14, 25, 215));
 
         int cardWidth = 380;
         int cardHeight = 400;
-        int cardX = (1280 - cardWidth) / 2;
-        int cardY = (720 - cardHeight) / 2;
+        int cardX = (Game.WindowWidth - cardWidth) / 2;
+        int cardY = (Game.WindowHeight - cardHeight) / 2;
 
         Raylib.DrawRectangle(cardX, cardY, cardWidth, cardHeight, ColorPalette.CardBackground);
         Raylib.DrawRectangleLinesEx(new Rectangle(cardX, cardY, cardWidth, cardHeight), 2.0f, ColorPalette.BoardGlow);

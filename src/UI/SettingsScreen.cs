@@ -131,12 +131,12 @@ public sealed class SettingsScreen
 
     public void Draw(TextureManager textures)
     {
-        TextureManager.DrawBackground(textures.MainMenuBackground, 1280, 720, Color.White);
-        Raylib.DrawRectangle(0, 0, 1280, 720, new Color(12, 16, 28, 170));
+        TextureManager.DrawBackground(textures.MainMenuBackground, Game.WindowWidth, Game.WindowHeight, Color.White);
+        Raylib.DrawRectangle(0, 0, Game.WindowWidth, Game.WindowHeight, new Color(12, 16, 28, 170));
 
         const string title = "SETTINGS & AUDIO";
         int titleWidth = Raylib.MeasureText(title, 34);
-        Raylib.DrawText(title, (1280 - titleWidth) / 2, 50, 34, ColorPalette.TextPrimary);
+        Raylib.DrawText(title, (Game.WindowWidth - titleWidth) / 2, 50, 34, ColorPalette.TextPrimary);
 
         int cardX = 340;
         int cardY = 110;
