@@ -48,12 +48,12 @@ public sealed class ParticleSystem
     }
 
     /// <summary>
-    /// Sparks along the bottom edge of a hard-dropped piece, from leftX to rightX at bottomY,
-    /// thrown up and out to the sides.
+    /// Six sparks per cell along the bottom edge of a hard-dropped piece, from leftX to rightX at
+    /// bottomY, thrown up and out to the sides.
     /// </summary>
     public void SpawnHardDropSparks(float leftX, float rightX, float bottomY, Color color)
     {
-        int count = (int)((rightX - leftX) / 30f) * 6;
+        int count = (int)((rightX - leftX) / BoardRenderer.CellSize) * 6;
         for (int i = 0; i < count; i++)
         {
             var position = new Vector2(Range(leftX, rightX), bottomY);
